@@ -1,7 +1,6 @@
 using System;
 using System.ComponentModel;
 using System.Windows.Forms;
-using SmartCancerWindows.Classes;
 using System.Data.OleDb;
 
 namespace SmartCancerWindows.Forms.CrystalForms {

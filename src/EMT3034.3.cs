@@ -1,18 +1,10 @@
 using System;
 using System.Windows.Forms;
-using CrystalDecisions.CrystalReports;
-using CrystalDecisions;
-using CrystalDecisions.Shared;
-using CrystalDecisions.ReportSource;
 
 namespace SmartCancerWindows.Forms.CrystalForms
 {
     public partial class EMT3034 : System.Windows.Forms.Form
     {
-        private DateTime begin;
-        private DateTime end;
-        private bool isTNM;
-
         private void EMT3034_Load(object sender, System.EventArgs e)
         {
             try

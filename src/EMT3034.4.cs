@@ -2,13 +2,8 @@ using System;
 using System.Data;
 using System.Windows.Forms;
 using System.Drawing;
-using SmartCancerWindows.Forms.Precedures;
-using SmartCancerWindows.Classes.Models;
-using SmartCancerWindows.Classes.Forms;
 using System.Collections.Generic;
 using System.Reflection;
-using SmartCancerWindows.Classes.Global;
-using SmartCancerWindows.Classes.Interface;
 
 namespace SmartCancerWindows.Forms.CrystalForms
 {

@@ -1,5 +1,4 @@
 using SmartCancerWindows.Forms;
-using SmartCancerWindows.CrystalReports;
 using System;
 using System.Windows.Forms;
 using SmartCancerWindows.Properties;
