@@ -17,7 +17,7 @@ namespace SmartCancerWindows.Tests
         public const string Places = @"
             INSERT INTO [Zone] VALUES (1, 'West'), (2, 'Centre');
             INSERT INTO Aimag VALUES ('1', 'Arkhangai', 1), ('2', 'Bayan-Olgii', 1), ('3', 'Bayankhongor', 2);
-            INSERT INTO ParentGroup VALUES (1, 'Digestive'), (10, 'Skin');
+            INSERT INTO ParentGroup VALUES (1, 'Digestive'), (10, 'Skin tumours');
             INSERT INTO IcdGroup1 VALUES (1, 'Stomach', 1), (2, 'Liver', 1), (3, 'Skin', 10);
             INSERT INTO Morphology VALUES (1, 'C16', 1), (2, 'C22', 2), (3, 'C44', 3);";
 
