@@ -1,10 +1,13 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Windows.Forms;
 using Mono.Data.Sqlite;
 using Microsoft.Office.Interop.Excel;
 using SmartCancerWindows.Forms.CrystalForms;
 using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
 
 namespace SmartCancerWindows.Tests
 {
@@ -46,6 +49,15 @@ namespace SmartCancerWindows.Tests
                 form.Show();
             Assert.Equal(count + 1, books.Count);
             return books[books.Count].ActiveSheet;
+        }
+
+        /// <summary>
+        /// The non-zero counts of a row, named after the query's columns: "C5=1 C25=2", where
+        /// sheet column C holds the query's column C{first}.
+        /// </summary>
+        public static string Counts(object[] row, int first)
+        {
+            return string.Join(" ", row.Select((v, i) => v is long && (long)v != 0 ? "C" + (i + first) + "=" + v : null).Where(c => c != null));
         }
 
         /// <summary>
