@@ -50,7 +50,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
                                                      LEFT JOIN Aimag a1 ON a1.Code = a.AddrAimag) 
                                                      WHERE a.isAM5 = TRUE {1} AND DATEVALUE(a.MedeelsenOgnoo) BETWEEN #{2}# AND #{3}#
                                                      ORDER BY p.ID) 
-                                                GROUP BY pID, gID) tbl ON tbl.gID = grp.gID ORDER BY gID";
+                                                GROUP BY pID, gID) tbl ON tbl.gID = grp.gID ORDER BY pID, gID";
         /// <summary>
         /// Same output shape as queryNasology, grouped by zone and region. {1}/{2} are the date
         /// bounds and there is no filter slot. For AddrAimag '20' the key is built as
@@ -116,7 +116,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
                                                 LEFT JOIN ParentGroup ON IcdGroup1.ParentID = ParentGroup.ID {3} 
                                                 ) WHERE (InTime4 IS NULL OR InTime4=1) AND (InTime=2 OR InTime IS NULL) 
                                                 AND (InTime3 IS NULL) AND (InTime1 IS NULL) GROUP BY gID) 
-                                                tbl ON tbl.gID = grp.gID ORDER BY gID, gGroup";
+                                                tbl ON tbl.gID = grp.gID ORDER BY pID, gID";
         /// <summary>
         /// Same filters as queryNasology1, grouped by zone and region, with no filter placeholder.
         /// </summary>
@@ -219,9 +219,9 @@ namespace SmartCancerWindows.Forms.CrystalForms
                     if (aimag != "0")
                     {
                         if (aimag.Contains("."))
-                            s = string.Format("AND a.AddrAimag+'.'+a.AddrSum = '{0}'", safeAimag);
+                            s = string.Format(" WHERE AM5.AddrAimag+'.'+AM5.AddrSum = '{0}'", safeAimag);
                         else
-                            s = string.Format("AND a.AddrAimag = '{0}'", safeAimag);
+                            s = string.Format(" WHERE AM5.AddrAimag = '{0}'", safeAimag);
                     }
                     s123 = string.Format(queryNasology1, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"), s);
                     GetSummaryReport("Өвчний нэршил /ӨОУА-10/", s123);
@@ -321,10 +321,11 @@ namespace SmartCancerWindows.Forms.CrystalForms
 
                 // Clone copies the schema without rows. A column's DataType can only change while
                 // it holds no data, and the columns are retyped to object so they can take formula
-                // strings. cntParent stays in the table as its last column.
+                // strings.
                 var table = data.Clone();
                 table.Columns.Remove("pID");
                 table.Columns.Remove("pGroup");
+                table.Columns.Remove("cntParent");
                 table.Columns["gID"].DataType = typeof (object);                
                 table.Columns["C1"].DataType = typeof (object);
                 table.Columns["C2"].DataType = typeof (object);
@@ -398,8 +399,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
                         table.Rows.Add(row);                        
                     }
 
-                    // Detail rows never set cntParent, and gGroup is what later tells them apart
-                    // from subtotal rows.
+                    // gGroup is what later tells detail rows apart from subtotal rows.
                     row = table.NewRow();
                     row["gID"] = dataRow["gID"];
                     row["gGroup"] = dataRow["gGroup"];
@@ -480,7 +480,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
 
                 // Covers columns C..P and overwrites the grand-total formulas written with the
                 // array.
-                for (int i = 3; i < table.Columns.Count; i++)
+                for (int i = 3; i <= table.Columns.Count; i++)
                 {
                     ws.get_Range(Global.GetColumnName(i) + end, Type.Missing).set_Value(Type.Missing, string.Format(tomy, Global.GetColumnName(i)));
                 }
