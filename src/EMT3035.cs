@@ -22,7 +22,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
         /// and {2}/{3} for the date range. cntParent is the number of groups under each parent and
         /// drives the subtotal ranges.
         /// </summary>
-        private string queryNasology = "SELECT grp.pID AS pID, grp.gID AS gID, grp.pGroup AS pGroup, grp.gGroup AS gGroup, C1, C2, C3, C4, C5, C6, C7, C8, C9, C10, C11, tomyo, cntParent FROM (SELECT p.ID AS pID, g.ID AS gID, cnt.cntParent, p.GroupName AS pGroup, g.GroupName AS gGroup FROM (IcdGroup1 g INNER JOIN ParentGroup p ON p.ID = g.ParentID) INNER JOIN (SELECT ParentID, COUNT(*) AS cntParent FROM IcdGroup1 GROUP BY ParentID) AS cnt ON cnt.ParentID = p.ID) grp LEFT JOIN ( SELECT pID, gID, SUM(IIF(hEmchID = '1',1,0)) AS C1, SUM(IIF(hEmchID = '2',1,0)) AS C2, SUM(IIF(hEmchID = '3.1',1,0)) AS C3, SUM(IIF(hEmchID = '3.2',1,0)) AS C4, SUM(IIF(hEmchID = '3.3',1,0)) AS C5, SUM(IIF(hEmchID = '3.4',1,0)) AS C6,  SUM(IIF(hEmchID = '4',1,0)) AS C7,SUM(IIF(hEmchID = '5',1,0)) AS C8, SUM(IIF(hEmchID = '6',1,0)) AS C9, SUM(IIF(hEmchID = '7',1,0)) AS C10, SUM(IIF(hEmchID = '8',1,0)) AS C11, '=SUM(C{0}:M{0})' AS tomyo FROM (SELECT p.ID AS pID, g.ID AS gID, a.RegisterID, a.ShinjilgeeBaUndeslel AS hEmchID, a.AddrAimag FROM ((((ParentGroup p LEFT JOIN IcdGroup1 g ON p.ID = g.ParentID) LEFT JOIN Morphology m ON m.GroupID = g.ID) LEFT JOIN AM5 a ON a.ICDCode = m.Code) LEFT JOIN Aimag a1 ON a1.Code = a.AddrAimag) WHERE a.isAM5 = TRUE {1} AND DATEVALUE(a.MedeelsenOgnoo) BETWEEN #{2}# AND #{3}# ORDER BY p.ID) GROUP BY pID, gID) tbl ON tbl.gID = grp.gID ORDER BY gID";
+        private string queryNasology = "SELECT grp.pID AS pID, grp.gID AS gID, grp.pGroup AS pGroup, grp.gGroup AS gGroup, C1, C2, C3, C4, C5, C6, C7, C8, C9, C10, C11, tomyo, cntParent FROM (SELECT p.ID AS pID, g.ID AS gID, cnt.cntParent, p.GroupName AS pGroup, g.GroupName AS gGroup FROM (IcdGroup1 g INNER JOIN ParentGroup p ON p.ID = g.ParentID) INNER JOIN (SELECT ParentID, COUNT(*) AS cntParent FROM IcdGroup1 GROUP BY ParentID) AS cnt ON cnt.ParentID = p.ID) grp LEFT JOIN ( SELECT pID, gID, SUM(IIF(hEmchID = '1',1,0)) AS C1, SUM(IIF(hEmchID = '2',1,0)) AS C2, SUM(IIF(hEmchID = '3.1',1,0)) AS C3, SUM(IIF(hEmchID = '3.2',1,0)) AS C4, SUM(IIF(hEmchID = '3.3',1,0)) AS C5, SUM(IIF(hEmchID = '3.4',1,0)) AS C6,  SUM(IIF(hEmchID = '4',1,0)) AS C7,SUM(IIF(hEmchID = '5',1,0)) AS C8, SUM(IIF(hEmchID = '6',1,0)) AS C9, SUM(IIF(hEmchID = '7',1,0)) AS C10, SUM(IIF(hEmchID = '8',1,0)) AS C11, '=SUM(C{0}:M{0})' AS tomyo FROM (SELECT p.ID AS pID, g.ID AS gID, a.RegisterID, a.ShinjilgeeBaUndeslel AS hEmchID, a.AddrAimag FROM ((((ParentGroup p LEFT JOIN IcdGroup1 g ON p.ID = g.ParentID) LEFT JOIN Morphology m ON m.GroupID = g.ID) LEFT JOIN AM5 a ON a.ICDCode = m.Code) LEFT JOIN Aimag a1 ON a1.Code = a.AddrAimag) WHERE a.isAM5 = TRUE {1} AND DATEVALUE(a.MedeelsenOgnoo) BETWEEN #{2}# AND #{3}# ORDER BY p.ID) GROUP BY pID, gID) tbl ON tbl.gID = grp.gID ORDER BY pID, gID";
         /// <summary>
         /// The placeholders are {0} for the sheet row in tomyo and {1}/{2} for the date range. For
         /// region code '20' the key is AddrAimag.AddrSum so it matches the sub-region Aimag.Code.
@@ -173,11 +173,12 @@ namespace SmartCancerWindows.Forms.CrystalForms
 
                 DataTable ochuunuud = Global.Connect.SelectTable(query123);
 
-                // Clone copies the schema without rows. pID and pGroup are dropped because the
-                // group name goes into the gID column on header rows.
+                // Clone copies the schema without rows. pID, pGroup and cntParent are dropped
+                // because the group name goes into the gID column on header rows.
                 DataTable newDt = ochuunuud.Clone();
                 newDt.Columns.Remove("pID");
                 newDt.Columns.Remove("pGroup");
+                newDt.Columns.Remove("cntParent");
 
                 // The count columns must hold formula strings on header rows as well as numbers on
                 // detail rows. DataType can be changed here because the clone has no rows yet.
@@ -316,7 +317,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
                 // "=SUM(N7, N13)" becomes "=SUM({0}7, {0}13)", so each column gets its own letter.
                 sumFormula = sumFormula.Replace("N", "{0}");
 
-                for (int j = 3; j < newDt.Columns.Count; j++)
+                for (int j = 3; j <= newDt.Columns.Count; j++)
                 {
                     ws.Range[Global.GetColumnName(j) + rCnt].Value = string.Format(sumFormula, Global.GetColumnName(j));
                 }
