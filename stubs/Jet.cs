@@ -118,8 +118,15 @@ namespace Stubs
                 // A comparison used as a number is Jet's True, -1.
                 if (t[i].Equals("Int", StringComparison.OrdinalIgnoreCase) && Next(t, i, 1) == "(")
                 {
-                    int open = t.IndexOf("(", i), close = Close(t, open);
-                    if (Enumerable.Range(open + 1, close - open - 1).Any(k => Depth(t, open, k) == 1 && Comparisons.Contains(t[k])))
+                    int open = t.IndexOf("(", i), close = open;
+                    bool comparison = false;
+                    for (int depth = 1; depth > 0; )
+                    {
+                        close++;
+                        depth += t[close] == "(" ? 1 : t[close] == ")" ? -1 : 0;
+                        comparison |= depth == 1 && Comparisons.Contains(t[close]);
+                    }
+                    if (comparison)
                     {
                         t[open] = "(-(";
                         t[close] = "))";
@@ -153,19 +160,20 @@ namespace Stubs
                 if (words.Count > 2 && t[words[words.Count - 2]].Equals("AS", StringComparison.OrdinalIgnoreCase))
                     aliases[t[words[words.Count - 1]]] = item.TakeWhile(k => k != words[words.Count - 2]).ToList();
             }
-            var uses = new Dictionary<int, string>();
-            foreach (var alias in aliases)
-                foreach (int k in alias.Value)
-                    if (aliases.ContainsKey(t[k]) && !alias.Key.Equals(t[k], StringComparison.OrdinalIgnoreCase) && Next(t, k, 1) != "(")
-                        uses[k] = "(" + Expand(t, aliases, t[k], new HashSet<string>(StringComparer.OrdinalIgnoreCase) { alias.Key }) + ")";
-            foreach (var use in uses) t[use.Key] = use.Value;
+            var uses = aliases.SelectMany(alias => alias.Value.Select(k => new { k, text = Use(t, aliases, k,
+                new HashSet<string>(StringComparer.OrdinalIgnoreCase) { alias.Key }) })).ToList();
+            foreach (var use in uses) t[use.k] = use.text;
         }
 
-        private static string Expand(List<string> t, Dictionary<string, List<int>> aliases, string alias, HashSet<string> seen)
+        /// <summary>
+        /// Token k's text: an alias that the expression being expanded doesn't already stand in
+        /// becomes its own expression, in brackets.
+        /// </summary>
+        private static string Use(List<string> t, Dictionary<string, List<int>> aliases, int k, HashSet<string> seen)
         {
-            seen.Add(alias);
-            return string.Concat(aliases[alias].Select(k => aliases.ContainsKey(t[k]) && !seen.Contains(t[k]) && Next(t, k, 1) != "("
-                ? "(" + Expand(t, aliases, t[k], new HashSet<string>(seen, StringComparer.OrdinalIgnoreCase)) + ")" : t[k]));
+            if (!aliases.ContainsKey(t[k]) || seen.Contains(t[k]) || Next(t, k, 1) == "(") return t[k];
+            var inner = new HashSet<string>(seen, StringComparer.OrdinalIgnoreCase) { t[k] };
+            return "(" + string.Concat(aliases[t[k]].Select(j => Use(t, aliases, j, inner))) + ")";
         }
 
         private static string Next(List<string> t, int i, int step)
@@ -173,20 +181,6 @@ namespace Stubs
             for (i += step; i >= 0 && i < t.Count; i += step)
                 if (!string.IsNullOrWhiteSpace(t[i])) return t[i];
             return string.Empty;
-        }
-
-        private static int Close(List<string> t, int open)
-        {
-            int k = open;
-            while (Depth(t, open, k) > 0) k++;
-            return k;
-        }
-
-        private static int Depth(List<string> t, int open, int k)
-        {
-            int depth = 0;
-            for (int j = open; j <= k; j++) depth += t[j] == "(" ? 1 : t[j] == ")" ? -1 : 0;
-            return depth;
         }
     }
 }
