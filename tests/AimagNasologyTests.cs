@@ -1,4 +1,3 @@
-using System;
 using SmartCancerWindows.Forms.CrystalForms;
 using Xunit;
 using static SmartCancerWindows.Tests.Reports;
@@ -7,8 +6,6 @@ namespace SmartCancerWindows.Tests
 {
     public class AimagNasologyTests
     {
-        static readonly DateTime Begin = new DateTime(2024, 1, 1), End = new DateTime(2024, 12, 31);
-
         // A1 new in Arkhangai, died in the period; A2 new in district 20.1 (column 22); A3 carried
         // over in Bayankhongor; A4 died before the period.
         const string Cases = @"

@@ -7,8 +7,6 @@ namespace SmartCancerWindows.Tests
 {
     public class EMT3031Tests
     {
-        static readonly DateTime Begin = new DateTime(2024, 1, 1), End = new DateTime(2024, 12, 31);
-
         // N1 (47 years old), N2 (44: 45 years old tomorrow) new in Arkhangai; N3 new in
         // Bayankhongor; N4 reported before the period; N5 (Arkhangai) and N6 (district 20.1) are
         // skin cases, parent group 10.

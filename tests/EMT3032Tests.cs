@@ -7,8 +7,6 @@ namespace SmartCancerWindows.Tests
 {
     public class EMT3032Tests
     {
-        static readonly DateTime Begin = new DateTime(2024, 1, 1), End = new DateTime(2024, 12, 31);
-
         // D1 (47 years old, lived 2 years: 3 less a day) died in Arkhangai; D2 (44) in
         // Bayankhongor; D3 died before the period; D4 is lost.
         static readonly string Cases = string.Format(@"

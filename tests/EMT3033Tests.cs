@@ -1,4 +1,3 @@
-using System;
 using SmartCancerWindows.Forms.CrystalForms;
 using Xunit;
 using static SmartCancerWindows.Tests.Reports;
@@ -7,8 +6,6 @@ namespace SmartCancerWindows.Tests
 {
     public class EMT3033Tests
     {
-        static readonly DateTime Begin = new DateTime(2024, 1, 1), End = new DateTime(2024, 12, 31);
-
         // Pancreas, a digestive group, comes after the skin group by ID. T1, T2 new in Arkhangai,
         // T3 in Bayankhongor; T4 under follow-up in district 20.1; T5 reported before the period.
         const string Cases = @"

@@ -1,4 +1,3 @@
-using System;
 using SmartCancerWindows.Forms.CrystalForms;
 using Xunit;
 using static SmartCancerWindows.Tests.Reports;
@@ -7,8 +6,6 @@ namespace SmartCancerWindows.Tests
 {
     public class EMT3035Tests
     {
-        static readonly DateTime Begin = new DateTime(2024, 1, 1), End = new DateTime(2024, 12, 31);
-
         // Pancreas, a digestive group, comes after the skin group by ID. B1, B2 new in Arkhangai,
         // B3 in Bayankhongor; B4 reported before the period.
         const string Cases = @"

@@ -17,6 +17,11 @@ namespace SmartCancerWindows.Tests
     /// </summary>
     public static class Reports
     {
+        /// <summary>
+        /// The reporting period of the tests.
+        /// </summary>
+        public static readonly DateTime Begin = new DateTime(2024, 1, 1), End = new DateTime(2024, 12, 31);
+
         public const string Places = @"
             INSERT INTO [Zone] VALUES (1, 'West'), (2, 'Centre');
             INSERT INTO Aimag VALUES ('1', 'Arkhangai', 1), ('2', 'Bayan-Olgii', 1), ('3', 'Bayankhongor', 2);
