@@ -253,6 +253,8 @@ namespace SmartCancerWindows.Forms.CrystalForms
             ws.Cells[4, 33] = "2";
             ws.Cells[4, 34] = "1";
             ws.Cells[4, 35] = "2";
+            ws.Cells[4, 36] = "1";
+            ws.Cells[4, 37] = "2";
             //5            
             ws.Cells[5, 2] = "A";
             ws.Cells[5, 3] = "1";

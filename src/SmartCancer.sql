@@ -1,16 +1,25 @@
 -- The tables and columns that the report queries read. Dates are text yyyy-MM-dd, Yes/No columns
--- 0/1, codes text. Make the database with: sqlite3 SmartCancer.db < SmartCancer.sql
-CREATE TABLE [Zone] (ID INTEGER PRIMARY KEY, ZoneName TEXT);
-CREATE TABLE Aimag (Code TEXT PRIMARY KEY, AimagNer TEXT, ZoneID INTEGER REFERENCES [Zone](ID));
-CREATE TABLE ParentGroup (ID INTEGER PRIMARY KEY, GroupName TEXT);
-CREATE TABLE IcdGroup1 (ID INTEGER PRIMARY KEY, GroupName TEXT, ParentID INTEGER REFERENCES ParentGroup(ID));
-CREATE TABLE Morphology (ID INTEGER PRIMARY KEY, Code TEXT, GroupID INTEGER REFERENCES IcdGroup1(ID));
+-- 0/1, codes text; text compares without regard to case, as in Access. Make the database with:
+-- sqlite3 SmartCancer.db < SmartCancer.sql
+CREATE TABLE [Zone] (ID INTEGER PRIMARY KEY, ZoneName TEXT COLLATE NOCASE);
+CREATE TABLE Aimag (Code TEXT COLLATE NOCASE PRIMARY KEY, AimagNer TEXT COLLATE NOCASE,
+    ZoneID INTEGER REFERENCES [Zone](ID));
+CREATE TABLE ParentGroup (ID INTEGER PRIMARY KEY, GroupName TEXT COLLATE NOCASE);
+CREATE TABLE IcdGroup1 (ID INTEGER PRIMARY KEY, GroupName TEXT COLLATE NOCASE,
+    ParentID INTEGER REFERENCES ParentGroup(ID));
+CREATE TABLE Morphology (ID INTEGER PRIMARY KEY, Code TEXT COLLATE NOCASE,
+    GroupID INTEGER REFERENCES IcdGroup1(ID));
 CREATE TABLE AM5 (
-    ID INTEGER PRIMARY KEY, RegisterID TEXT, ICDCode TEXT, AddrAimag TEXT, AddrSum TEXT, Gender TEXT,
-    Birthdate TEXT, OnoshDate TEXT, MedeelsenOgnoo TEXT, isAM5 INTEGER, IsLost INTEGER, LostDate TEXT,
-    T TEXT, EmnelzuinUeShatID TEXT, HiigdsenEmchilgeeID TEXT, ShinjilgeeBaUndeslel TEXT);
+    ID INTEGER PRIMARY KEY, RegisterID TEXT COLLATE NOCASE, ICDCode TEXT COLLATE NOCASE,
+    AddrAimag TEXT COLLATE NOCASE, AddrSum TEXT COLLATE NOCASE, Gender TEXT COLLATE NOCASE,
+    Birthdate TEXT COLLATE NOCASE, OnoshDate TEXT COLLATE NOCASE, MedeelsenOgnoo TEXT COLLATE NOCASE,
+    isAM5 INTEGER, IsLost INTEGER, LostDate TEXT COLLATE NOCASE, T TEXT COLLATE NOCASE,
+    EmnelzuinUeShatID TEXT COLLATE NOCASE, HiigdsenEmchilgeeID TEXT COLLATE NOCASE,
+    ShinjilgeeBaUndeslel TEXT COLLATE NOCASE);
 CREATE TABLE AM7 (
-    ID INTEGER PRIMARY KEY, RegisterID TEXT, ICD TEXT, GerchilsenOgnoo TEXT, NasBarsanOgnoo TEXT, OtherOnosh TEXT);
+    ID INTEGER PRIMARY KEY, RegisterID TEXT COLLATE NOCASE, ICD TEXT COLLATE NOCASE,
+    GerchilsenOgnoo TEXT COLLATE NOCASE, NasBarsanOgnoo TEXT COLLATE NOCASE, OtherOnosh TEXT COLLATE NOCASE);
 CREATE TABLE ToInfo (
-    ID INTEGER PRIMARY KEY, RegisterID TEXT, FromAimag TEXT, FromSum TEXT, ToAimag TEXT, ToSum TEXT,
-    ToDate TEXT, ComingFlag INTEGER);
+    ID INTEGER PRIMARY KEY, RegisterID TEXT COLLATE NOCASE, FromAimag TEXT COLLATE NOCASE,
+    FromSum TEXT COLLATE NOCASE, ToAimag TEXT COLLATE NOCASE, ToSum TEXT COLLATE NOCASE,
+    ToDate TEXT COLLATE NOCASE, ComingFlag INTEGER);

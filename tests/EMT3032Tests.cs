@@ -30,6 +30,8 @@ namespace SmartCancerWindows.Tests
             Assert.Equal("C5=1 C25=1 C40=1", Counts(Row(sheet, "Arkhangai"), 4));
             Assert.Equal("C6=1 C24=1 C39=1", Counts(Row(sheet, "Bayankhongor"), 4));
             Assert.Equal("=SUM(C10:C10)", Row(sheet, "Centre")[0]);
+            // The 75< band's sex labels, AJ4 and AK4.
+            Assert.Equal("1 2", sheet.Cells[4, 36].Value + " " + sheet.Cells[4, 37].Value);
         }
 
         [Fact]
