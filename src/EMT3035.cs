@@ -173,8 +173,9 @@ namespace SmartCancerWindows.Forms.CrystalForms
 
                 DataTable ochuunuud = Global.Connect.SelectTable(query123);
 
-                // Clone copies the schema without rows. pID, pGroup and cntParent are dropped
-                // because the group name goes into the gID column on header rows.
+                // Clone copies the schema without rows. pID and pGroup are dropped because the
+                // group name goes into the gID column on header rows, cntParent because the sheet
+                // has no column for it.
                 DataTable newDt = ochuunuud.Clone();
                 newDt.Columns.Remove("pID");
                 newDt.Columns.Remove("pGroup");
