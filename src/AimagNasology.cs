@@ -54,7 +54,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
         private Label label1;
         private System.ComponentModel.IContainer components = null;
 
-        private Excel.Application xl = new Excel.Application();
+        private Excel.Application xl;
         private string aimag = string.Empty;
         private string type = string.Empty;
 

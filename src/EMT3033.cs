@@ -9,7 +9,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
 {
     public partial class EMT3033 : Form
     {
-        Excel.Application xl = new Excel.Application();
+        Excel.Application xl;
 
         private bool isAM5;
         private Excel._Worksheet ws;

@@ -21,7 +21,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
         /// </summary>
         private void GetSummaryReport1(string sumType, string query123)
         {
-            Excel.Application o = new Excel.Application();
+            Excel.Application o;
             o = new Excel.Application();
             o.Visible = false;
             Excel.Workbooks books = o.Workbooks;

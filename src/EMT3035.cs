@@ -10,7 +10,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
 {
     public partial class EMT3035 : Form
     {
-        private Excel.Application xl = new Excel.Application();
+        private Excel.Application xl;
         private Excel._Worksheet ws;
         private Excel._Workbook wkb;
         private string aimag = string.Empty, type = string.Empty;
