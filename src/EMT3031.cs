@@ -86,7 +86,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             // may then already be open and visible with headers only, and the form still opens.
             try
             {
-                string query123 = ""; // боловсруулах query буцаж өгөх хувьсагч
+                string query = ""; // боловсруулах query буцаж өгөх хувьсагч
                 if (isTNM)
                 {
                     // Type "Аймгаар" groups cases by Zone and Aimag. The literal "{0}" is passed
@@ -96,7 +96,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
                     // in this mode. For AddrAimag '20' the case key is AddrAimag + '.' + AddrSum,
                     // so those cases count only under an Aimag row whose Code has that dotted
                     // form. DATEVALUE drops any time of day, so the whole end day is in range.
-                    if(type == "Аймгаар") query123 = string.Format(queryAimag, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
+                    if(type == "Аймгаар") query = string.Format(queryAimag, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
                     else
                     {
                         string section = string.Empty;
@@ -112,15 +112,15 @@ namespace SmartCancerWindows.Forms.CrystalForms
                         // test, and the dates fill {2} and {3} as #yyyy-MM-dd# literals; BETWEEN
                         // includes both ends. This query covers every parent group except ID 10,
                         // which queryNasology1 takes on its own.
-                        query123 = string.Format(queryNasology, "{0}", section, begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
+                        query = string.Format(queryNasology, "{0}", section, begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
                     }
-                    GetSummaryReport("Өвчний нэршил", query123);
+                    GetSummaryReport("Өвчний нэршил", query);
                 }
                 else
                 { 
                     // Clinical staging takes T from EmnelzuinUeShatID with stages 1-4 only. The
                     // row has one column fewer, C43 is the stage total, and the sheet ends at AQ.
-                    if(type == "Аймгаар") query123 = string.Format(queryAimag1, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
+                    if(type == "Аймгаар") query = string.Format(queryAimag1, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
                     else
                     {
                         string section = string.Empty;
@@ -129,9 +129,9 @@ namespace SmartCancerWindows.Forms.CrystalForms
                             if (aimag.Contains(".")) section = String.Format("AND a.AddrAimag+'.'+a.AddrSum = '{0}'", aimag.Replace("'", "''"));
                             else section = String.Format("AND a.AddrAimag = '{0}'", aimag.Replace("'", "''"));
                         }
-                        query123 = string.Format(queryNasology1, "{0}", section, begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
+                        query = string.Format(queryNasology1, "{0}", section, begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
                     }
-                    GetSummaryReport1("Өвчний нэршил", query123);
+                    GetSummaryReport1("Өвчний нэршил", query);
                 }
             }
             catch (Exception ex)
@@ -143,7 +143,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
         /// <summary>
         /// TNM ангиллаар дор харгалзан шинээр бүртгэгдсэн хорт хавдрын өвчлөлийн тайлан үүсгэнэ.
         /// </summary>
-        private void GetSummaryReport(string sumType, string query123)
+        private void GetSummaryReport(string sumType, string query)
         {
             // The report starts its own Excel instance. With Visible and
             // UserControl set to true, the workbook stays open with the user after this method
@@ -334,7 +334,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             // year difference plus Int(today's mmdd < birth mmdd). Jet's True is -1, so a year
             // difference of 40 gives 39 until the birthday. A null Birthdate drops the case from
             // every age band but keeps it in the sex counts.
-            DataTable dt = Global.Connect.SelectTable(query123);
+            DataTable dt = Global.Connect.SelectTable(query);
 
             // Removing pID, pGroup and cntParent leaves the sheet's column order exactly: 44
             // columns, A to AR. A is gID, B is gGroup, C is All1 (always blank) and D is C4, the
@@ -632,7 +632,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
         /// <summary>
         /// Эмнэлзүйн ангиллаар дор харгалзан шинээр бүртгэгдсэн хорт хавдрын өвчлөлийн тайлан үүсгэнэ.
         /// </summary>
-        private void GetSummaryReport1(string sumType, string query123)
+        private void GetSummaryReport1(string sumType, string query)
         {
             // Same layout as GetSummaryReport, but clinical staging has four stages plus a total,
             // so data and stage headers end at AQ.
@@ -798,7 +798,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             ws.get_Range("A2:AQ5").Borders.Weight = Excel.XlBorderWeight.xlThin;
             ws.get_Range("AM2:AQ2").WrapText = true;
 
-            DataTable dt = Global.Connect.SelectTable(query123);
+            DataTable dt = Global.Connect.SelectTable(query);
 
             // Removing the three parent columns leaves 43 columns, A to AQ, with AM to AP for
             // stages 1-4 and AQ for their total.

@@ -126,15 +126,15 @@ namespace SmartCancerWindows.Forms.CrystalForms
         {
             try
             {
-                string query123 = "";
+                string query = "";
                 if (type == "Аймгаар")
                 {
                     // "{0}" is passed back in as the first argument so the per-row placeholder
                     // survives this Format call and is filled later for each sheet row. Any other
                     // brace added to the query text would break one of the two Format passes. In
                     // this query {1} and {2} are the date bounds, and BETWEEN includes both ends.
-                    query123 = String.Format(queryAimag, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
-                    GetSummaryReport("Аймгийн нэр", query123);
+                    query = String.Format(queryAimag, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
+                    GetSummaryReport("Аймгийн нэр", query);
                 }
                 else
                 {
@@ -154,8 +154,8 @@ namespace SmartCancerWindows.Forms.CrystalForms
                     // bounds, while "{0}" passes through unchanged for the later per-row Format.
                     // The hyphens in "yyyy-MM-dd" are literal characters, so the #date# text does
                     // not depend on the culture's date separator.
-                    query123 = String.Format(queryNasology, "{0}", aimagString, begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
-                    GetSummaryReport("Өвчний нэршил /ӨОУА-10/", query123);
+                    query = String.Format(queryNasology, "{0}", aimagString, begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
+                    GetSummaryReport("Өвчний нэршил /ӨОУА-10/", query);
                 }
             }
             catch (Exception ex)
@@ -166,7 +166,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             }
         }
 
-        private void GetSummaryReport(String sumType, String query123)
+        private void GetSummaryReport(String sumType, String query)
         {
             xl = new Microsoft.Office.Interop.Excel.Application();
             xl.Visible = false;
@@ -339,7 +339,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             ws["C2:C4"].WrapText = true;
             ws["A2:AW5"].Borders.Weight = XlBorderWeight.xlThin;
 
-            DataTable dtCertainGroup = Global.Connect.SelectTable(query123);
+            DataTable dtCertainGroup = Global.Connect.SelectTable(query);
             DataTable dtCertainGroup1 = dtCertainGroup.Clone();
             // With pID, pGroup and cntParent removed, the remaining columns line up one-to-one
             // with the sheet. gID goes in A, gGroup in B, and Cn in column n − 1, so C4 lands in

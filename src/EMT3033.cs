@@ -176,7 +176,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
         /// </summary>
         private void EMT3033_Load(object sender, EventArgs e)
         {
-            string s123;
+            string query;
             // Doubles single quotes so the value stays inside the SQL string literal.
             var safeAimag = aimag == null ? null : aimag.Replace("'", "''");
             if (isAM5) // AM V -аас
@@ -186,8 +186,8 @@ namespace SmartCancerWindows.Forms.CrystalForms
                 {
                     // yyyy-MM-dd inside #...# gives an unambiguous date literal whatever the
                     // current culture.
-                    s123 = string.Format(queryAimag, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
-                    GetSummaryReport("Аймгийн нэр", s123);
+                    query = string.Format(queryAimag, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
+                    GetSummaryReport("Аймгийн нэр", query);
                 }
                 else
                 {
@@ -202,16 +202,16 @@ namespace SmartCancerWindows.Forms.CrystalForms
                     }
                     // queryNasology takes the filter as {1} and queryNasology1 takes it as {3}, so
                     // the argument order here must follow each template.
-                    s123 = string.Format(queryNasology, "{0}", s, begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
-                    GetSummaryReport("Өвчний нэршил /ӨОУА-10/", s123);
+                    query = string.Format(queryNasology, "{0}", s, begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
+                    GetSummaryReport("Өвчний нэршил /ӨОУА-10/", query);
                 }
             }
             else // AМ VI -аас
             {
                 if (type == "Аймгаар")
                 {
-                    s123 = string.Format(queryAimag1, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
-                    GetSummaryReport("Аймгийн нэр", s123);
+                    query = string.Format(queryAimag1, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"));
+                    GetSummaryReport("Аймгийн нэр", query);
                 }
                 else
                 {
@@ -223,8 +223,8 @@ namespace SmartCancerWindows.Forms.CrystalForms
                         else
                             s = string.Format(" WHERE AM5.AddrAimag = '{0}'", safeAimag);
                     }
-                    s123 = string.Format(queryNasology1, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"), s);
-                    GetSummaryReport("Өвчний нэршил /ӨОУА-10/", s123);
+                    query = string.Format(queryNasology1, "{0}", begin.ToString("yyyy-MM-dd"), end.ToString("yyyy-MM-dd"), s);
+                    GetSummaryReport("Өвчний нэршил /ӨОУА-10/", query);
                 }
             }    
         }
@@ -239,7 +239,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
         /// row, and the final row holds grand totals. A failure anywhere shows a message and leaves
         /// the partly built workbook open.
         /// </summary>
-        private void GetSummaryReport(string sumType, string query123)
+        private void GetSummaryReport(string sumType, string query)
         {
             try
             {
@@ -317,7 +317,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
                 ws.Range["A1:P1"].Font.Size = 11;
                 ws.Range["A2:P5"].Borders.Weight = Excel.XlBorderWeight.xlThin;
                                
-                var data = Global.Connect.SelectTable(query123);
+                var data = Global.Connect.SelectTable(query);
 
                 // Clone copies the schema without rows. A column's DataType can only change while
                 // it holds no data, and the columns are retyped to object so they can take formula

@@ -19,7 +19,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
         /// Builds the report in a new visible Excel workbook. Rows 1-5 hold the header, data starts
         /// at row 6, and the grand-total row follows the last data row.
         /// </summary>
-        private void GetSummaryReport1(string sumType, string query123)
+        private void GetSummaryReport1(string sumType, string query)
         {
             Excel.Application o;
             o = new Excel.Application();
@@ -143,7 +143,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             sheet.Range["A2:AH5", Missing.Value].Borders.Weight = Excel.XlBorderWeight.xlThin;
 
             DataTable dt, dt1;
-            dt = Global.Connect.SelectTable(query123);
+            dt = Global.Connect.SelectTable(query);
             // dt1 is an empty clone without the helper columns. Because it has no rows yet, gID
             // and C1..C32 can still be retyped to object so they can hold formula strings.
             dt1 = dt.Clone();

@@ -11,10 +11,10 @@ namespace SmartCancerWindows.Forms.CrystalForms
     {
         /// <summary>
         /// Builds the TNM stage report in a new, visible Excel workbook. sumType labels column B.
-        /// query123 must return pID, pGroup, cntParent, gID, gGroup and C1..C34, sorted so each
+        /// query must return pID, pGroup, cntParent, gID, gGroup and C1..C34, sorted so each
         /// pID's rows are together.
         /// </summary>
-        private void GetSummaryReport(string sumType, string query123)
+        private void GetSummaryReport(string sumType, string query)
         {
             // Excel is made visible and handed to the user, so it stays open with the report after
             // this method returns. UserControl keeps it from closing when the references are
@@ -160,7 +160,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             worksheet.Range["A2:AJ5"].Borders.Weight = Microsoft.Office.Interop.Excel.XlBorderWeight.xlThin;
 
             //Мэдээллийг оруулж ирэх
-            DataTable dtb1 = Global.Connect.SelectTable(query123);
+            DataTable dtb1 = Global.Connect.SelectTable(query);
             // Clone copies only the schema. After pID, pGroup and cntParent are dropped, the
             // columns must be in the order gID, gGroup, C1..C34, because values are copied by
             // position into A, B, C..AJ. That way Cn lands under the row-5 label "n".

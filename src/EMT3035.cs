@@ -83,7 +83,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             }
         }
 
-        private void GetSummaryReport(string sumType, string query123)
+        private void GetSummaryReport(string sumType, string query)
         {
             try
             {
@@ -171,7 +171,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
                 ws.Range["A1:N1"].Font.Size = 14;
 
 
-                DataTable ochuunuud = Global.Connect.SelectTable(query123);
+                DataTable ochuunuud = Global.Connect.SelectTable(query);
 
                 // Clone copies the schema without rows. pID and pGroup are dropped because the
                 // group name goes into the gID column on header rows, cntParent because the sheet
