@@ -78,7 +78,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             // An exact title match is required. Any other title produces no report and no error.
             if (this.Text == "Аймаг назалоги - Шинэ өвчлөл")
             {
-                GetSummarReport(this.Text, QueryAM5);
+                GetSummaryReport(this.Text, QueryAM5);
             }
             else if (this.Text == "Аймаг назалоги - Нас баралт")
             {
@@ -90,13 +90,13 @@ namespace SmartCancerWindows.Forms.CrystalForms
                             begin.ToString("yyyy-MM-dd"),
                               end.ToString("yyyy-MM-dd"));
 
-                // Passing "{0}" puts the placeholder back, so GetSummarReport can still fill in
+                // Passing "{0}" puts the placeholder back, so GetSummaryReport can still fill in
                 // each row number.
                 s = string.Format(QueryAM7, "{0}", q);
-                GetSummarReport(this.Text, s);
+                GetSummaryReport(this.Text, s);
             }else if (this.Text == "Аймаг назалоги - Хяналт")
             {
-                GetSummarReport(this.Text, QueryHyanalt);
+                GetSummaryReport(this.Text, QueryHyanalt);
             }
             else if (this.Text == "Аймаг назалоги - Өмнөх оны үлдэгдэл")
             {
@@ -104,7 +104,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
                 string s = string.Format(this.QueryUmnuhOn, "{0}",
                              begin.ToString("yyyy-MM-dd"),
                              end.ToString("yyyy-MM-dd"));
-                GetSummarReport(this.Text, s);
+                GetSummaryReport(this.Text, s);
             }
 
         }
@@ -113,7 +113,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
         /// Writes the headers, then the query rows from row 6, then a totals row. Any exception is
         /// only shown in a message box, and Excel stays open with whatever was written.
         /// </summary>
-        private void GetSummarReport(string sumType, string query)
+        private void GetSummaryReport(string sumType, string query)
         {
             try
             {
