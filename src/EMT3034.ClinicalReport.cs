@@ -21,16 +21,14 @@ namespace SmartCancerWindows.Forms.CrystalForms
         /// </summary>
         private void GetSummaryReport1(string sumType, string query)
         {
-            Excel.Application o;
-            o = new Excel.Application();
-            o.Visible = false;
-            Excel.Workbooks books = o.Workbooks;
-            Excel._Workbook book = books.Add("WorkBook");
-            Excel._Worksheet sheet = (Excel._Worksheet)book.ActiveSheet;
+            Excel.Application excel = new Excel.Application();
+            excel.Visible = false;
+            Excel._Workbook book = excel.Workbooks.Add("WorkBook");
+            Excel._Worksheet sheet = book.ActiveSheet;
             // Visible and UserControl leave the workbook open for the user after the method
             // returns.
-            o.Visible = true;
-            o.UserControl = true;
+            excel.Visible = true;
+            excel.UserControl = true;
 
             sheet.Range["A1", Missing.Value].Value = "ЭМТ-303.4 Улсын хэмжээний хорт хавдрын хяналтын тайлан /Эмнэлзүйн ангилалаар/";
             sheet.Range["A1:Y1", Missing.Value].Merge(Missing.Value);
@@ -196,75 +194,73 @@ namespace SmartCancerWindows.Forms.CrystalForms
             }
 
             // The extra row holds the grand total.
-            object[,] oarr = new object[dt1.Rows.Count + 1, dt1.Columns.Count];
+            object[,] values = new object[dt1.Rows.Count + 1, dt1.Columns.Count];
 
             int r;
             for (r = 0; r < dt1.Rows.Count; r++)
             {
                 for (int c = 0; c < dt1.Columns.Count; c++)
-                    oarr[r, c] = dt1.Rows[r][c];
+                    values[r, c] = dt1.Rows[r][c];
             }
-            oarr[r, 0] = r + 1;
-            oarr[r, 1] = "Бүгд: ";
 
             // Data occupies rows 6..Count + 5, so the total row is Count + 6.
-            int irow = dt1.Rows.Count + 6;
-            string c1 = Global.GetColumnName(dt1.Columns.Count);
-            string c2 = c1 + irow;
+            int rownum = dt1.Rows.Count + 6;
+            string colName = Global.GetColumnName(dt1.Columns.Count);
+            string totalColumn = colName + rownum;
 
-            oarr[r, 0] = r + 1;
-            oarr[r, 1] = "Бүгд: ";
+            values[r, 0] = r + 1;
+            values[r, 1] = "Бүгд: ";
             for (int c = 2; c < dt1.Columns.Count; c++)
-                oarr[r, c] = "=SUM(" + Global.GetColumnName(c + 1) + "6:" + Global.GetColumnName(c + 1) + (dt1.Rows.Count + 5) + ")";
+                values[r, c] = "=SUM(" + Global.GetColumnName(c + 1) + "6:" + Global.GetColumnName(c + 1) + (dt1.Rows.Count + 5) + ")";
 
             // All rows are written in one call. The range A6 to the total row must match the array
             // size exactly.
-            sheet.Range["A6:" + c2, Missing.Value].Value2 = oarr;
+            sheet.Range["A6:" + totalColumn, Missing.Value].Value2 = values;
 
-            sheet.Range[string.Format("B6:B{0}", irow), Missing.Value].VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
-            sheet.Range[string.Format("B6:B{0}", irow), Missing.Value].HorizontalAlignment = Excel.XlHAlign.xlHAlignLeft;
+            sheet.Range[string.Format("B6:B{0}", rownum), Missing.Value].VerticalAlignment = Excel.XlVAlign.xlVAlignCenter;
+            sheet.Range[string.Format("B6:B{0}", rownum), Missing.Value].HorizontalAlignment = Excel.XlHAlign.xlHAlignLeft;
 
             // Row 6 is always a subtotal row, so it seeds the list. The i > 0 check keeps it from
             // being added twice.
-            string temp = "=SUM(AH6";
+            string formula = "=SUM(AH6";
             for (int i = 0; i < dt1.Rows.Count; i++)
             {
                 // Only subtotal rows leave gGroup unset. Any detail row whose gGroup comes back
                 // empty would also be bolded and counted as a subtotal.
                 if (dt1.Rows[i]["gGroup"].ToString() == string.Empty)
                 {
-                    string rposs = string.Format("A{0}:B{0}", i + 6);
-                    sheet.Range[rposs, Missing.Value].Merge(Missing.Value);
-                    rposs = string.Format("A{0}:AH{0}", i + 6);
-                    sheet.Range[rposs, Missing.Value].Font.Bold = true;
+                    string range = string.Format("A{0}:B{0}", i + 6);
+                    sheet.Range[range, Missing.Value].Merge(Missing.Value);
+                    range = string.Format("A{0}:AH{0}", i + 6);
+                    sheet.Range[range, Missing.Value].Font.Bold = true;
                     if (i > 0)
                     {
-                         temp += string.Format(", AH{0}", i + 6);
+                         formula += string.Format(", AH{0}", i + 6);
                     }
                 }
 
             }
-            temp += ")";
+            formula += ")";
             // Turns the list into a per-column template. For column C, "=SUM(AH6, AH10)" becomes
             // "=SUM(C6, C10)".
-            temp = temp.Replace("AH", "{0}");
+            formula = formula.Replace("AH", "{0}");
 
             // The grand total adds only the subtotal rows, so detail rows are not counted twice.
             // Columns A and B are skipped because they hold labels.
             for (int i = 3; i <= dt1.Columns.Count; i++)
             {
-                sheet.Range[Global.GetColumnName(i) + irow, Missing.Value].Value = string.Format(temp, Global.GetColumnName(i));
+                sheet.Range[Global.GetColumnName(i) + rownum, Missing.Value].Value = string.Format(formula, Global.GetColumnName(i));
             }
 
             sheet.Columns.AutoFit();
             sheet.Range["B1", Missing.Value].ColumnWidth = 30;
 
-            sheet.Range["A1:B" + irow, Missing.Value].WrapText = true;
-            sheet.Range["B6:" + c2, Missing.Value].NumberFormat = "General";
-            sheet.Range["A6:" + c2, Missing.Value].Borders.Weight = Excel.XlBorderWeight.xlThin;
-            sheet.Range["B6:" + c2, Missing.Value].Font.Size = 8;
-            sheet.Range[string.Format("AH6:AH{0}", irow), Missing.Value].Font.Bold = true;
-            sheet.Range[string.Format("A{0}:AH{0}", irow), Missing.Value].Font.Bold = true;
+            sheet.Range["A1:B" + rownum, Missing.Value].WrapText = true;
+            sheet.Range["B6:" + totalColumn, Missing.Value].NumberFormat = "General";
+            sheet.Range["A6:" + totalColumn, Missing.Value].Borders.Weight = Excel.XlBorderWeight.xlThin;
+            sheet.Range["B6:" + totalColumn, Missing.Value].Font.Size = 8;
+            sheet.Range[string.Format("AH6:AH{0}", rownum), Missing.Value].Font.Bold = true;
+            sheet.Range[string.Format("A{0}:AH{0}", rownum), Missing.Value].Font.Bold = true;
             // Selecting C6 before FreezePanes keeps header rows 1-5 and label columns A-B fixed.
             sheet.Range["C6", Missing.Value].Select();
             book.Windows[1].FreezePanes = true;

@@ -22,8 +22,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             Microsoft.Office.Interop.Excel.Application excel = new Microsoft.Office.Interop.Excel.Application();
             excel.Visible = false;
             Microsoft.Office.Interop.Excel._Workbook workbook = excel.Workbooks.Add("WorkBook");
-            Microsoft.Office.Interop.Excel._Worksheet worksheet = null;
-            worksheet = workbook.ActiveSheet;
+            Microsoft.Office.Interop.Excel._Worksheet worksheet = workbook.ActiveSheet;
             excel.Visible = true;
             excel.UserControl = true;
 
@@ -119,30 +118,30 @@ namespace SmartCancerWindows.Forms.CrystalForms
             // written above; for example, E2:F3 spans "Үүнээс" over the two columns labelled in
             // row 4.
             string rangeSection = @"A1:AJ1, A2:A5, B2:B4, C2:C4, D2:D4, E2:F3, G2:K3, L2:P2, Q2:Q4, O3:P3, R2:X2, R3:S3, T3:X3, Y2:AI3, AJ2:AJ4, L3:L4, M3:M4, N3:N4";
-            foreach (string rowcount in rangeSection.Trim().Split(','))
+            foreach (string range in rangeSection.Trim().Split(','))
             {
-                worksheet.Range[rowcount].Merge();
+                worksheet.Range[range].Merge();
             }
 
             string rangeSection2 = @"A2:A5, C2:D4, E4:K4, L3:N4, O4:P4, Q2:Q4, R4:AI4, AJ2:AJ4";
 
-            foreach (string rowcount in rangeSection2.Trim().Split(','))
+            foreach (string range in rangeSection2.Trim().Split(','))
             {
-                worksheet.Range[rowcount].Orientation = 90;
+                worksheet.Range[range].Orientation = 90;
             }
 
             string rangeText = @"A2:A5, B2:B4, E2:K3, Y2:AI3, C2:D4, E4:K4, L3:N4, O4:P4, Q2:Q4, R4:AI4, AJ2:AJ4";
 
-            foreach (string rowcount in rangeText.Trim().Split(','))
+            foreach (string range in rangeText.Trim().Split(','))
             {
-                worksheet.Range[rowcount].VerticalAlignment = Microsoft.Office.Interop.Excel.XlVAlign.xlVAlignCenter;
+                worksheet.Range[range].VerticalAlignment = Microsoft.Office.Interop.Excel.XlVAlign.xlVAlignCenter;
             }
 
             string horizontalAlignment = @"A1:AJ1, A2:A5, B2:B4, E2:K3, Y2:AI3, C2:D4, E4:K4, L3:N4, O4:P4, Q2:Q4, R4:AI4, AJ2:AJ4, R2:X3, L2:P2, O3:P3";
 
-            foreach (string rowcount in horizontalAlignment.Trim().Split(','))
+            foreach (string range in horizontalAlignment.Trim().Split(','))
             {
-                worksheet.Range[rowcount].HorizontalAlignment = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignCenter;
+                worksheet.Range[range].HorizontalAlignment = Microsoft.Office.Interop.Excel.XlHAlign.xlHAlignCenter;
             }
 
             worksheet.Range["G2:K3"].WrapText = true;
@@ -207,148 +206,148 @@ namespace SmartCancerWindows.Forms.CrystalForms
             dtb2.Columns["C34"].DataType = typeof(object);
             // The first row's pID opens the first group. An empty result throws here, and a pID or
             // cntParent outside the Int16 range throws OverflowException.
-            Int16 g2 = Convert.ToInt16(dtb1.Rows[0]["pID"]);
-            DataRow gg1 = dtb1.Rows[0];
-            DataRow newg1 = dtb2.NewRow();
-            newg1["gID"] = gg1["pGroup"];
+            Int16 pID = Convert.ToInt16(dtb1.Rows[0]["pID"]);
+            DataRow dr = dtb1.Rows[0];
+            DataRow newRow = dtb2.NewRow();
+            newRow["gID"] = dr["pGroup"];
             // The first subtotal sits on row 6, so its group's rows start at 7. With cntParent =
             // 3, each column gets =SUM(C7:C9). This is the general formula below with no rows
             // placed yet.
-            newg1["C1"] = string.Format("=SUM(C7:C{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C2"] = string.Format("=SUM(D7:D{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C3"] = string.Format("=SUM(E7:E{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C4"] = string.Format("=SUM(F7:F{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C5"] = string.Format("=SUM(G7:G{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C6"] = string.Format("=SUM(H7:H{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C7"] = string.Format("=SUM(I7:I{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C8"] = string.Format("=SUM(J7:J{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C9"] = string.Format("=SUM(K7:K{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C10"] = string.Format("=SUM(L7:L{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C11"] = string.Format("=SUM(M7:M{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C12"] = string.Format("=SUM(N7:N{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C13"] = string.Format("=SUM(O7:O{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C14"] = string.Format("=SUM(P7:P{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C15"] = string.Format("=SUM(Q7:Q{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C16"] = string.Format("=SUM(R7:R{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C17"] = string.Format("=SUM(S7:S{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C18"] = string.Format("=SUM(T7:T{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C19"] = string.Format("=SUM(U7:U{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C20"] = string.Format("=SUM(V7:V{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C21"] = string.Format("=SUM(W7:W{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C22"] = string.Format("=SUM(X7:X{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C23"] = string.Format("=SUM(Y7:Y{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C24"] = string.Format("=SUM(Z7:Z{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C25"] = string.Format("=SUM(AA7:AA{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C26"] = string.Format("=SUM(AB7:AB{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C27"] = string.Format("=SUM(AC7:AC{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C28"] = string.Format("=SUM(AD7:AD{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C29"] = string.Format("=SUM(AE7:AE{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C30"] = string.Format("=SUM(AF7:AF{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C31"] = string.Format("=SUM(AG7:AG{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C32"] = string.Format("=SUM(AH7:AH{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C33"] = string.Format("=SUM(AI7:AI{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            newg1["C34"] = string.Format("=SUM(AJ7:AJ{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
-            dtb2.Rows.Add(newg1);
+            newRow["C1"] = string.Format("=SUM(C7:C{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C2"] = string.Format("=SUM(D7:D{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C3"] = string.Format("=SUM(E7:E{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C4"] = string.Format("=SUM(F7:F{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C5"] = string.Format("=SUM(G7:G{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C6"] = string.Format("=SUM(H7:H{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C7"] = string.Format("=SUM(I7:I{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C8"] = string.Format("=SUM(J7:J{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C9"] = string.Format("=SUM(K7:K{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C10"] = string.Format("=SUM(L7:L{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C11"] = string.Format("=SUM(M7:M{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C12"] = string.Format("=SUM(N7:N{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C13"] = string.Format("=SUM(O7:O{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C14"] = string.Format("=SUM(P7:P{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C15"] = string.Format("=SUM(Q7:Q{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C16"] = string.Format("=SUM(R7:R{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C17"] = string.Format("=SUM(S7:S{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C18"] = string.Format("=SUM(T7:T{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C19"] = string.Format("=SUM(U7:U{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C20"] = string.Format("=SUM(V7:V{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C21"] = string.Format("=SUM(W7:W{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C22"] = string.Format("=SUM(X7:X{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C23"] = string.Format("=SUM(Y7:Y{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C24"] = string.Format("=SUM(Z7:Z{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C25"] = string.Format("=SUM(AA7:AA{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C26"] = string.Format("=SUM(AB7:AB{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C27"] = string.Format("=SUM(AC7:AC{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C28"] = string.Format("=SUM(AD7:AD{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C29"] = string.Format("=SUM(AE7:AE{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C30"] = string.Format("=SUM(AF7:AF{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C31"] = string.Format("=SUM(AG7:AG{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C32"] = string.Format("=SUM(AH7:AH{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C33"] = string.Format("=SUM(AI7:AI{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            newRow["C34"] = string.Format("=SUM(AJ7:AJ{0})", Convert.ToInt16(dtb1.Rows[0]["cntParent"]) + 6);
+            dtb2.Rows.Add(newRow);
             for (int i = 0; i < dtb1.Rows.Count; i++)
             {
-                gg1 = dtb1.Rows[i];
+                dr = dtb1.Rows[i];
                 // A change of pID starts a new group. The first row never matches, because its
                 // group's subtotal is already added.
-                if (Convert.ToInt16(dtb1.Rows[i]["pID"]) != g2)
+                if (Convert.ToInt16(dtb1.Rows[i]["pID"]) != pID)
                 {
-                    newg1 = dtb2.NewRow();
-                    newg1["gID"] = gg1["pGroup"];
+                    newRow = dtb2.NewRow();
+                    newRow["gID"] = dr["pGroup"];
                     // A new group's subtotal row lands on sheet row dtb2.Rows.Count + 6, so its
                     // children run from Count + 7 to Count + 6 + cntParent. With 4 rows already
                     // placed and cntParent = 2, the subtotal sits on row 10 and each column gets
                     // =SUM(C11:C12). The ranges line up only if a group's rows arrive together and
                     // cntParent equals the number of rows in that group.
-                    newg1["C1"] = string.Format("=SUM(C{1}:C{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C2"] = string.Format("=SUM(D{1}:D{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C3"] = string.Format("=SUM(E{1}:E{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C4"] = string.Format("=SUM(F{1}:F{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C5"] = string.Format("=SUM(G{1}:G{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C6"] = string.Format("=SUM(H{1}:H{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C7"] = string.Format("=SUM(I{1}:I{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C8"] = string.Format("=SUM(J{1}:J{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C9"] = string.Format("=SUM(K{1}:K{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C10"] = string.Format("=SUM(L{1}:L{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C11"] = string.Format("=SUM(M{1}:M{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C12"] = string.Format("=SUM(N{1}:N{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C13"] = string.Format("=SUM(O{1}:O{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C14"] = string.Format("=SUM(P{1}:P{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C15"] = string.Format("=SUM(Q{1}:Q{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C16"] = string.Format("=SUM(R{1}:R{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C17"] = string.Format("=SUM(S{1}:S{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C18"] = string.Format("=SUM(T{1}:T{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C19"] = string.Format("=SUM(U{1}:U{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C20"] = string.Format("=SUM(V{1}:V{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C21"] = string.Format("=SUM(W{1}:W{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C22"] = string.Format("=SUM(X{1}:X{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C23"] = string.Format("=SUM(Y{1}:Y{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C24"] = string.Format("=SUM(Z{1}:Z{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C25"] = string.Format("=SUM(AA{1}:AA{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C26"] = string.Format("=SUM(AB{1}:AB{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C27"] = string.Format("=SUM(AC{1}:AC{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C28"] = string.Format("=SUM(AD{1}:AD{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C29"] = string.Format("=SUM(AE{1}:AE{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C30"] = string.Format("=SUM(AF{1}:AF{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C31"] = string.Format("=SUM(AG{1}:AG{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C32"] = string.Format("=SUM(AH{1}:AH{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C33"] = string.Format("=SUM(AI{1}:AI{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    newg1["C34"] = string.Format("=SUM(AJ{1}:AJ{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
-                    g2 = Convert.ToInt16(dtb1.Rows[i]["pID"]);
-                    dtb2.Rows.Add(newg1);
+                    newRow["C1"] = string.Format("=SUM(C{1}:C{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C2"] = string.Format("=SUM(D{1}:D{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C3"] = string.Format("=SUM(E{1}:E{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C4"] = string.Format("=SUM(F{1}:F{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C5"] = string.Format("=SUM(G{1}:G{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C6"] = string.Format("=SUM(H{1}:H{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C7"] = string.Format("=SUM(I{1}:I{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C8"] = string.Format("=SUM(J{1}:J{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C9"] = string.Format("=SUM(K{1}:K{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C10"] = string.Format("=SUM(L{1}:L{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C11"] = string.Format("=SUM(M{1}:M{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C12"] = string.Format("=SUM(N{1}:N{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C13"] = string.Format("=SUM(O{1}:O{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C14"] = string.Format("=SUM(P{1}:P{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C15"] = string.Format("=SUM(Q{1}:Q{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C16"] = string.Format("=SUM(R{1}:R{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C17"] = string.Format("=SUM(S{1}:S{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C18"] = string.Format("=SUM(T{1}:T{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C19"] = string.Format("=SUM(U{1}:U{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C20"] = string.Format("=SUM(V{1}:V{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C21"] = string.Format("=SUM(W{1}:W{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C22"] = string.Format("=SUM(X{1}:X{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C23"] = string.Format("=SUM(Y{1}:Y{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C24"] = string.Format("=SUM(Z{1}:Z{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C25"] = string.Format("=SUM(AA{1}:AA{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C26"] = string.Format("=SUM(AB{1}:AB{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C27"] = string.Format("=SUM(AC{1}:AC{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C28"] = string.Format("=SUM(AD{1}:AD{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C29"] = string.Format("=SUM(AE{1}:AE{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C30"] = string.Format("=SUM(AF{1}:AF{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C31"] = string.Format("=SUM(AG{1}:AG{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C32"] = string.Format("=SUM(AH{1}:AH{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C33"] = string.Format("=SUM(AI{1}:AI{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    newRow["C34"] = string.Format("=SUM(AJ{1}:AJ{0})", dtb2.Rows.Count + 6 + Convert.ToInt16(dtb1.Rows[i]["cntParent"]), dtb2.Rows.Count + 7);
+                    pID = Convert.ToInt16(dtb1.Rows[i]["pID"]);
+                    dtb2.Rows.Add(newRow);
                 }
 
-                newg1 = dtb2.NewRow();
-                newg1["gID"] = gg1["gID"];
-                newg1["gGroup"] = gg1["gGroup"];
-                newg1["C1"] = gg1["C1"];
-                newg1["C2"] = gg1["C2"];
+                newRow = dtb2.NewRow();
+                newRow["gID"] = dr["gID"];
+                newRow["gGroup"] = dr["gGroup"];
+                newRow["C1"] = dr["C1"];
+                newRow["C2"] = dr["C2"];
                 // A value from the query may carry a {0} placeholder, which becomes this row's own
                 // sheet row (Count + 6 before the add), so a row-relative formula can come from
                 // the database. A value without braces passes through unchanged, a stray brace
                 // makes string.Format throw FormatException, and DBNull ends up as an empty
                 // string.
-                newg1["C2"] = string.Format(newg1["C2"].ToString(), dtb2.Rows.Count + 6);
-                newg1["C3"] = gg1["C3"];
-                newg1["C4"] = gg1["C4"];
-                newg1["C4"] = string.Format(newg1["C4"].ToString(), dtb2.Rows.Count + 6);
-                newg1["C5"] = gg1["C5"];
-                newg1["C6"] = gg1["C6"];
-                newg1["C7"] = gg1["C7"];
-                newg1["C8"] = gg1["C8"];
-                newg1["C9"] = gg1["C9"];
-                newg1["C10"] = gg1["C10"];
-                newg1["C11"] = gg1["C11"];
-                newg1["C12"] = gg1["C12"];
-                newg1["C12"] = string.Format(gg1["C12"].ToString(), dtb2.Rows.Count + 6);
-                newg1["C13"] = gg1["C13"];
-                newg1["C14"] = gg1["C14"];
-                newg1["C15"] = gg1["C15"];
-                newg1["C15"] = string.Format(newg1["C15"].ToString(), dtb2.Rows.Count + 6);
-                newg1["C16"] = gg1["C16"];
-                newg1["C17"] = gg1["C17"];
-                newg1["C18"] = gg1["C18"];
-                newg1["C19"] = gg1["C19"];
-                newg1["C20"] = gg1["C20"];
-                newg1["C21"] = gg1["C21"];
-                newg1["C22"] = gg1["C22"];
-                newg1["C23"] = gg1["C23"];
-                newg1["C24"] = gg1["C24"];
-                newg1["C25"] = gg1["C25"];
-                newg1["C26"] = gg1["C26"];
-                newg1["C27"] = gg1["C27"];
-                newg1["C28"] = gg1["C28"];
-                newg1["C29"] = gg1["C29"];
-                newg1["C30"] = gg1["C30"];
-                newg1["C31"] = gg1["C31"];
-                newg1["C32"] = gg1["C32"];
-                newg1["C33"] = gg1["C33"];
-                newg1["C34"] = gg1["C34"];
-                newg1["C34"] = string.Format(newg1["C34"].ToString(), dtb2.Rows.Count + 6);
-                dtb2.Rows.Add(newg1);
+                newRow["C2"] = string.Format(newRow["C2"].ToString(), dtb2.Rows.Count + 6);
+                newRow["C3"] = dr["C3"];
+                newRow["C4"] = dr["C4"];
+                newRow["C4"] = string.Format(newRow["C4"].ToString(), dtb2.Rows.Count + 6);
+                newRow["C5"] = dr["C5"];
+                newRow["C6"] = dr["C6"];
+                newRow["C7"] = dr["C7"];
+                newRow["C8"] = dr["C8"];
+                newRow["C9"] = dr["C9"];
+                newRow["C10"] = dr["C10"];
+                newRow["C11"] = dr["C11"];
+                newRow["C12"] = dr["C12"];
+                newRow["C12"] = string.Format(dr["C12"].ToString(), dtb2.Rows.Count + 6);
+                newRow["C13"] = dr["C13"];
+                newRow["C14"] = dr["C14"];
+                newRow["C15"] = dr["C15"];
+                newRow["C15"] = string.Format(newRow["C15"].ToString(), dtb2.Rows.Count + 6);
+                newRow["C16"] = dr["C16"];
+                newRow["C17"] = dr["C17"];
+                newRow["C18"] = dr["C18"];
+                newRow["C19"] = dr["C19"];
+                newRow["C20"] = dr["C20"];
+                newRow["C21"] = dr["C21"];
+                newRow["C22"] = dr["C22"];
+                newRow["C23"] = dr["C23"];
+                newRow["C24"] = dr["C24"];
+                newRow["C25"] = dr["C25"];
+                newRow["C26"] = dr["C26"];
+                newRow["C27"] = dr["C27"];
+                newRow["C28"] = dr["C28"];
+                newRow["C29"] = dr["C29"];
+                newRow["C30"] = dr["C30"];
+                newRow["C31"] = dr["C31"];
+                newRow["C32"] = dr["C32"];
+                newRow["C33"] = dr["C33"];
+                newRow["C34"] = dr["C34"];
+                newRow["C34"] = string.Format(newRow["C34"].ToString(), dtb2.Rows.Count + 6);
+                dtb2.Rows.Add(newRow);
             }
             // One extra row holds the grand total.
             object[,] values = new object[dtb2.Rows.Count + 1, dtb2.Columns.Count];
@@ -360,8 +359,6 @@ namespace SmartCancerWindows.Forms.CrystalForms
                     values[row, j] = dtb2.Rows[row][j];
                 }
             }
-            values[row, 0] = row + 1;
-            values[row, 1] = "Бүгд: ";
 
             // Data starts at row 6, so N rows fill rows 6..N+5 and the grand total goes on row
             // N+6. With 10 rows, that is row 16.
@@ -385,7 +382,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             // The grand total adds only the subtotal rows, picked out by an empty gGroup, so
             // detail rows are not counted twice. The first row is always a subtotal, so AJ6 is
             // seeded here and j = 0 is skipped below.
-            string formmula = "=SUM(AJ6";
+            string formula = "=SUM(AJ6";
             for (int j = 0; j < dtb2.Rows.Count; j++)
             {
                 if (dtb2.Rows[j]["gGroup"].ToString() == string.Empty)
@@ -398,20 +395,20 @@ namespace SmartCancerWindows.Forms.CrystalForms
                     worksheet.Range[s].Font.Bold = true;
                     if (j > 0)
                     {
-                        formmula += string.Format(", AJ{0}", j + 6);
+                        formula += string.Format(", AJ{0}", j + 6);
                     }
                 }
             }
-            formmula += ")";
+            formula += ")";
             // "AJ" becomes a placeholder for the column letter. Subtotals on rows 6 and 10 give
             // "=SUM({0}6, {0}10)", which becomes "=SUM(D6, D10)" for column D. This relies on "AJ"
             // appearing nowhere else in the string.
-            formmula = formmula.Replace("AJ", "{0}");
+            formula = formula.Replace("AJ", "{0}");
             for (int j = 3; j <= dtb2.Columns.Count; j++)
             {
                 // Writes the subtotal-only sum into the total row for every figure column, from C
                 // onward.
-                worksheet.Range[Global.GetColumnName(j) + rownum].set_Value(Type.Missing, string.Format(formmula, Global.GetColumnName(j)));
+                worksheet.Range[Global.GetColumnName(j) + rownum].set_Value(Type.Missing, string.Format(formula, Global.GetColumnName(j)));
             }
 
             worksheet.Columns.AutoFit();
