@@ -151,7 +151,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             xl = new Excel.Application();
             xl.Visible = false;
             wkb = xl.Workbooks.Add("WorkBook");
-            ws = (Excel._Worksheet)wkb.ActiveSheet;
+            ws = wkb.ActiveSheet;
             xl.Visible = true;
             xl.UserControl = true;
             ws.get_Range("A1").Value = "ЭМТ-303.1 Шинээр бүртгэгдсэн хорт хавдрын өвчлөлийн тайлан /TNM ангилалаар/";
@@ -562,8 +562,6 @@ namespace SmartCancerWindows.Forms.CrystalForms
             for (row = 0; row < dt2.Rows.Count; row++)
                 for (int j = 0; j < dt2.Columns.Count; j++)
                     rows[row, j] = dt2.Rows[row][j];
-            rows[row, 0] = row + 1;
-            rows[row, 1] = "Бүгд: ";
             // The grand total goes on the first sheet row after the data. With 10 dt2 rows, data
             // fills rows 6-15 and the total is on row 16.
             int rCnt2 = dt2.Rows.Count + 6;
@@ -639,7 +637,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             xl = new Excel.Application();
             xl.Visible = false;
             wkb = xl.Workbooks.Add("WorkBook");
-            ws = (Excel._Worksheet)wkb.ActiveSheet;
+            ws = wkb.ActiveSheet;
             xl.Visible = true;
             xl.UserControl = true;
             ws.get_Range("A1").Value = "ЭМТ-303.1 Шинээр бүртгэгдсэн хорт хавдрын өвчлөлийн тайлан /Эмнэлзүйн ангилалаар/";
@@ -1003,8 +1001,6 @@ namespace SmartCancerWindows.Forms.CrystalForms
             for (row = 0; row < dt2.Rows.Count; row++)
                 for (int j = 0; j < dt2.Columns.Count; j++)
                     rows[row, j] = dt2.Rows[row][j];
-            rows[row, 0] = row + 1;
-            rows[row, 1] = "Бүгд: ";
             int rCnt2 = dt2.Rows.Count + 6;
             string cName2 = Global.GetColumnName(dt2.Columns.Count);
             string range2 = cName2 + rCnt2;
