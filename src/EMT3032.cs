@@ -171,7 +171,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
             xl = new Microsoft.Office.Interop.Excel.Application();
             xl.Visible = false;
             wkb = xl.Workbooks.Add("WorkBook");
-            ws = (Microsoft.Office.Interop.Excel._Worksheet)wkb.ActiveSheet;
+            ws = wkb.ActiveSheet;
             // With Visible and UserControl both true, Excel stays open with the workbook for the
             // user after this method returns.
             xl.Visible = true;
@@ -585,37 +585,35 @@ namespace SmartCancerWindows.Forms.CrystalForms
 
             // The array has one row more than the table, for the grand total written after the
             // loop.
-            Object[,] ObjectArray = new Object[dtCertainGroup1.Rows.Count + 1, dtCertainGroup1.Columns.Count];
+            Object[,] values = new Object[dtCertainGroup1.Rows.Count + 1, dtCertainGroup1.Columns.Count];
             //for loops to initialize this 2D array 
             int rowIndex = 0;
             for (; rowIndex < dtCertainGroup1.Rows.Count; rowIndex++)
             {
                 for (var j = 0; j < dtCertainGroup1.Columns.Count; j++)
                 {
-                    ObjectArray[rowIndex, j] = dtCertainGroup1.Rows[rowIndex][j];
+                    values[rowIndex, j] = dtCertainGroup1.Rows[rowIndex][j];
                 }
             }
-            ObjectArray[rowIndex, 0] = rowIndex + 1;
-            ObjectArray[rowIndex, 1] = "Бүгд: ";
-            int startIndex = dtCertainGroup1.Rows.Count + 6;
+            int lastRow = dtCertainGroup1.Rows.Count + 6;
             // The target range runs from A6 to the last table column at row Rows.Count + 6. That
-            // matches ObjectArray exactly: Rows.Count + 1 rows high and as wide as the table.
-            string temp = Global.GetColumnName(dtCertainGroup1.Columns.Count);
-            string temp1 = temp + startIndex;
-            ObjectArray[rowIndex, 0] = rowIndex + 1;
-            ObjectArray[rowIndex, 1] = "Бүгд: ";
+            // matches values exactly: Rows.Count + 1 rows high and as wide as the table.
+            string columnName = Global.GetColumnName(dtCertainGroup1.Columns.Count);
+            string columnRange = columnName + lastRow;
+            values[rowIndex, 0] = rowIndex + 1;
+            values[rowIndex, 1] = "Бүгд: ";
             for (int j = 2; j < dtCertainGroup1.Columns.Count; j++)
             {
-                ObjectArray[rowIndex, j] = "=SUM(" + Global.GetColumnName(j + 1) + "6:" + Global.GetColumnName(j + 1) + (dtCertainGroup1.Rows.Count + 5) + ")";
+                values[rowIndex, j] = "=SUM(" + Global.GetColumnName(j + 1) + "6:" + Global.GetColumnName(j + 1) + (dtCertainGroup1.Rows.Count + 5) + ")";
             }
             // A single Value2 assignment writes the whole block in one call, and strings starting
             // with "=" are entered by Excel as formulas.
-            ws["A6:" + temp1].Value2 = ObjectArray;
-            ws[String.Format("B6:B{0}", startIndex)].VerticalAlignment = XlVAlign.xlVAlignCenter;
-            // The range runs down to the grand-total row at startIndex.
-            ws[String.Format("B6:B{0}", startIndex)].HorizontalAlignment = XlHAlign.xlHAlignLeft;
+            ws["A6:" + columnRange].Value2 = values;
+            ws[String.Format("B6:B{0}", lastRow)].VerticalAlignment = XlVAlign.xlVAlignCenter;
+            // The range runs down to the grand-total row at lastRow.
+            ws[String.Format("B6:B{0}", lastRow)].HorizontalAlignment = XlHAlign.xlHAlignLeft;
 
-            String columnTemp = @"=SUM(AQ6";
+            String formula = @"=SUM(AQ6";
             for (int i = 0; i < dtCertainGroup1.Rows.Count; i++)
             {
                 // Header rows never get a gGroup, so an empty gGroup marks a subtotal row. Its
@@ -631,32 +629,32 @@ namespace SmartCancerWindows.Forms.CrystalForms
                     // Row 6 is already in the starting text, and index 0 is always a header row.
                     if (i > 0)
                     {
-                        columnTemp += String.Format(", AQ{0}", i + 6);
+                        formula += String.Format(", AQ{0}", i + 6);
                     }
                 }
             }
-            columnTemp += ")";
+            formula += ")";
             // AQ serves only as a marker, and replacing it leaves a template that is formatted
             // once per column. Example: headers at indices 0 and 4 give "=SUM({0}6, {0}10)", which
             // becomes =SUM(D6, D10) for column D.
-            columnTemp = columnTemp.Replace("AQ", "{0}");
+            formula = formula.Replace("AQ", "{0}");
             // Writes each grand-total cell as the sum of the subtotal rows only. A plain SUM from
             // row 6 down would count each death twice, once on its detail row and once in its
             // parent's subtotal.
             for (int i = 3; i <= dtCertainGroup1.Columns.Count; i++)
             {
-                ws[Global.GetColumnName(i) + startIndex].Value = String.Format(columnTemp, Global.GetColumnName(i));
+                ws[Global.GetColumnName(i) + lastRow].Value = String.Format(formula, Global.GetColumnName(i));
             }
             // AutoFit runs before the fixed widths below so that it does not undo them.
             ws.Columns.AutoFit();
             ws["F5:K5"].ColumnWidth = 2;
             ws["B1"].ColumnWidth = 30;
-            ws["A1:" + "B" + startIndex].WrapText = true;
+            ws["A1:" + "B" + lastRow].WrapText = true;
             ws["C1"].ColumnWidth = 5.5;
-            ws["AW6:AW" + startIndex].Font.Bold = true;
-            ws[String.Format("A{0}:AW{0}", startIndex)].Font.Bold = true;
-            ws["B6:B" + startIndex].HorizontalAlignment = XlHAlign.xlHAlignLeft;
-            ws["A6:AW" + startIndex].Borders.Weight = XlBorderWeight.xlThin;
+            ws["AW6:AW" + lastRow].Font.Bold = true;
+            ws[String.Format("A{0}:AW{0}", lastRow)].Font.Bold = true;
+            ws["B6:B" + lastRow].HorizontalAlignment = XlHAlign.xlHAlignLeft;
+            ws["A6:AW" + lastRow].Borders.Weight = XlBorderWeight.xlThin;
         }
 
         private void button1_Click(object sender, EventArgs e)
