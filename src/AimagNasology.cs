@@ -121,7 +121,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
 
                 xl.Visible = false;
                 wkb = xl.Workbooks.Add("WorkBook");
-                ws = (Excel.Worksheet)wkb.ActiveSheet;
+                ws = wkb.ActiveSheet;
 
                 // The sheet is left to the user. With UserControl set, Excel stays open after this
                 // form closes.
@@ -228,7 +228,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
 
                 DataTable table = Global.Connect.SelectTable(query);
                 // One extra row is reserved for the totals line.
-                object[,] OArr = new object[table.Rows.Count + 1, table.Columns.Count];
+                object[,] values = new object[table.Rows.Count + 1, table.Columns.Count];
 
                  int i = 0;
                 for ( ; i < table.Rows.Count; i++)
@@ -238,32 +238,32 @@ namespace SmartCancerWindows.Forms.CrystalForms
                     table.Rows[i]["tomyo"] = string.Format(table.Rows[i]["tomyo"].ToString(), i + 6);
                     for (int j = 0; j < table.Columns.Count; j++)
                     {
-                        OArr[i, j] = table.Rows[i][j];
+                        values[i, j] = table.Rows[i][j];
                     }
                 }
 
                 // The totals row continues the numbering in column A, one past the row count.
-                OArr[i, 0] = i + 1;
-                OArr[i, 1] = "Бүгд: ";
+                values[i, 0] = i + 1;
+                values[i, 1] = "Бүгд: ";
 
                 for (int j = 2; j < table.Columns.Count; j++)
                 {
                     // j+1 converts the zero-based array index to a sheet column number. With 20
                     // groups, data fills rows 6 to 25 and column C gets "=SUM(C5:C25)". Row 5 is
                     // blank, so including it adds nothing.
-                    OArr[i, j] = "=SUM(" + Global.GetColumnName(j + 1) + "5:" + Global.GetColumnName(j + 1) + (table.Rows.Count + 5) + ")";
+                    values[i, j] = "=SUM(" + Global.GetColumnName(j + 1) + "5:" + Global.GetColumnName(j + 1) + (table.Rows.Count + 5) + ")";
 
                 }
 
                 // This is the totals row. A6 through this row spans Rows+1 rows, which is exactly
-                // the size of OArr; with 20 groups that is A6:AG26.
+                // the size of values; with 20 groups that is A6:AG26.
                 int lastRow = table.Rows.Count + 6;
                 string col = Global.GetColumnName(table.Columns.Count);
 
                 string name = col + lastRow;
                 // A single Value2 assignment writes the whole block in one interop call. Strings
                 // beginning with "=" become live formulas.
-                ws.Range["A6:" + name].Value2 = OArr;
+                ws.Range["A6:" + name].Value2 = values;
 
                 ws.Range["A1"].ColumnWidth = 3;
                 ws.Range["B1"].ColumnWidth = 30;

@@ -246,7 +246,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
                 xl = new Excel.Application();
                 xl.Visible = false;
                 wkb = xl.Workbooks.Add("WorkBook");
-                ws = (Excel._Worksheet)wkb.ActiveSheet;
+                ws = wkb.ActiveSheet;
                 // With UserControl set, Excel stays open for the user once this form lets go of
                 // it.
                 xl.Visible = true;
@@ -420,7 +420,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
                     table.Rows.Add(row);
                 }
                 // One extra array row holds the grand totals.
-                object[,] hcmas = new object[table.Rows.Count + 1, table.Columns.Count];
+                object[,] values = new object[table.Rows.Count + 1, table.Columns.Count];
 
                 for (int i = 0; i < table.Rows.Count; i++)
                 {
@@ -430,18 +430,18 @@ namespace SmartCancerWindows.Forms.CrystalForms
                     table.Rows[i]["tomyo"] = string.Format(table.Rows[i]["tomyo"].ToString(), i + 6);
                     for (int j = 0; j < table.Columns.Count; j++)
                     {                        
-                        hcmas[i, j] = table.Rows[i][j];                        
+                        values[i, j] = table.Rows[i][j];                        
                     }
                 }
 
-                hcmas[table.Rows.Count, 0] = table.Rows.Count + 1;
-                hcmas[table.Rows.Count, 1] = "Бүгд: ";
+                values[table.Rows.Count, 0] = table.Rows.Count + 1;
+                values[table.Rows.Count, 1] = "Бүгд: ";
                 for (int j = 2; j < table.Columns.Count; j++)
                 {
                     // This SUM spans subtotal rows and detail rows alike. For columns C..P it is
                     // replaced below by a sum over subtotal rows only. j+1 is the 1-based column
                     // number GetColumnName is given here, as with Columns.Count below.
-                    hcmas[table.Rows.Count, j] = "=SUM(" + Global.GetColumnName(j + 1) + "6:" + Global.GetColumnName(j + 1) + (table.Rows.Count + 5) + ")";
+                    values[table.Rows.Count, j] = "=SUM(" + Global.GetColumnName(j + 1) + "6:" + Global.GetColumnName(j + 1) + (table.Rows.Count + 5) + ")";
                 }
                 // Grand-total sheet row. For example, 20 table rows means rows 6..25 of data and
                 // totals on row 26.
@@ -450,7 +450,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
                 var columnRange = columnName + end;
                 // One assignment writes the whole block. Strings beginning with "=" are entered as
                 // formulas.
-                ws.get_Range("A6:" + columnRange, Type.Missing).Value2 = hcmas;
+                ws.get_Range("A6:" + columnRange, Type.Missing).Value2 = values;
                 
                 // Seeded with P6 because table row 0 is always a subtotal row, so it is skipped in
                 // the loop.

@@ -91,7 +91,7 @@ namespace SmartCancerWindows.Forms.CrystalForms
                 xl.Visible = false;
 
                 wkb = xl.Workbooks.Add("WorkBook");
-                ws = (Excel._Worksheet)wkb.ActiveSheet;
+                ws = wkb.ActiveSheet;
 
                 // UserControl keeps Excel open for the user after this form no longer refers to
                 // it.
@@ -134,8 +134,8 @@ namespace SmartCancerWindows.Forms.CrystalForms
                 ws.Cells[6, 13] = "8";
                 ws.Cells[6, 14] = "9";
 
-                string cells456 = "A2:A6, B2:B5, C2:N2, C3:I3, J3:L3, M3:M5, N3:N5, C4:C5, D4:D5, E4:H4, I4:I5, J4:J5, K4:K5, L4:L5, E6:H6".Trim();
-                string[] cellArray = cells456.Split(',');
+                string merge = "A2:A6, B2:B5, C2:N2, C3:I3, J3:L3, M3:M5, N3:N5, C4:C5, D4:D5, E4:H4, I4:I5, J4:J5, K4:K5, L4:L5, E6:H6".Trim();
+                string[] cellArray = merge.Split(',');
                 foreach (string cell in cellArray)
                     ws.Range[cell].Merge();
 
